@@ -42,6 +42,7 @@ namespace Talrotro.OfficeTools.Tool
 
       public static void Register()
       {
+         ApiV3DataAdaptor.Metering.ToolMetering.Register(new Registration());
       }
 
       class Registration
