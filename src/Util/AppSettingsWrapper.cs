@@ -36,8 +36,9 @@ namespace Talrotro.Util
       {
         _appSettings[setting.Key] = setting.Value;
       }
-      // Reading AppSettings first makes .NET Framework set up its own system before it is replaced.
-      _previous = ConfigurationManager.AppSettings != null ? (IInternalConfigSystem)CONFIG_SYSTEM.GetValue(null) : null;
+      // Reading a section first makes .NET Framework set up its own system before it is replaced.
+      ConfigurationManager.GetSection("appSettings");
+      _previous = (IInternalConfigSystem)CONFIG_SYSTEM.GetValue(null);
       CONFIG_SYSTEM.SetValue(null, this);
     }
 
