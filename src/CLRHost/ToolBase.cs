@@ -184,16 +184,16 @@ namespace Talrotro.OfficeTools.CLRHost
         }
       }
 
-      // A posted WM_ACTIVATE with wParam 1 (WA_ACTIVE) asks the target to treat itself as active
+      // A posted WM_ACTIVATE with WA_ACTIVE asks the target to treat itself as active
       // again once the dialog is gone.
       if (ApiRegistrySettings.IsEnabledForSDI2013ZOrder)
       {
         // this will keep the window on top of sdi 2013 galaxy browser window
-        PostMessage(_hwndUserOpened == IntPtr.Zero ? _hwndOwner : _hwndUserOpened, MessageConstants.WM_ACTIVATE, (IntPtr)1, IntPtr.Zero);
+        PostMessage(_hwndUserOpened == IntPtr.Zero ? _hwndOwner : _hwndUserOpened, MessageConstants.WM_ACTIVATE, (IntPtr)WA_ACTIVE, IntPtr.Zero);
       }
       else
       {
-        PostMessage(this._hwndOwner, MessageConstants.WM_ACTIVATE, (IntPtr)1, IntPtr.Zero);
+        PostMessage(this._hwndOwner, MessageConstants.WM_ACTIVATE, (IntPtr)WA_ACTIVE, IntPtr.Zero);
       }
     }
 
