@@ -172,7 +172,7 @@ namespace Talrotro.OfficeTools.CLRHost
       // Throws if the tool was never initialized, because _toolID is still null.
       if (_toolID.ToUpper().Contains ("OPTIONS"))
       {
-        using (AppSettingsWrapper.Set((string)null))
+        using (AppSettingsWrapper.Set(null))
         {
           string sNewCount = ConfigurationManager.AppSettings["InteropCount"];
           if (sNewCount != null)
