@@ -46,13 +46,13 @@ namespace Talrotro.OfficeTools.CLRHost
     /// API
     /// </summary>
     [System.Runtime.InteropServices.DllImport("user32.dll")]
-    static extern int SetWindowLong(IntPtr hwndOwner, int nIndex, IntPtr dwNewLong);
+    static extern int SetWindowLong(IntPtr hwnd, int nIndex, IntPtr dwNewLong);
 
     [System.Runtime.InteropServices.DllImport("user32.dll")]
-    static extern bool SetForegroundWindow(IntPtr hwndOwner);
+    static extern bool SetForegroundWindow(IntPtr hwnd);
 
     [System.Runtime.InteropServices.DllImport("user32.dll")]
-    static extern bool PostMessage(IntPtr hwndOwner, int msg, IntPtr wparam, IntPtr lparam);
+    static extern bool PostMessage(IntPtr hwnd, int msg, IntPtr wparam, IntPtr lparam);
 
     public virtual event DeactivateActionHandler OnDeactivateAction;
 
